@@ -1,0 +1,183 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using System.Reflection;
+
+namespace ImagesAndSounds.ImagesAndSounds
+{
+    /// <summary>
+    /// Reads, lists, saves and plays resources embedded in the executing assembly. All names are
+    /// given without the assembly-name prefix.
+    /// </summary>
+    public class EmbeddedResources
+    {
+        private static int nameSpaceLength;
+        public const int SND_ASYNC = 1;
+        public const int SND_MEMORY = 4;
+        public const int SND_LOOP = 8;
+
+        [DllImport("Winmm.dll", CharSet = CharSet.Ansi, ExactSpelling = true, SetLastError = true)]
+        public static extern bool PlaySound(byte[] data, IntPtr hMod, int dwFlags);
+
+        private static string nameSp = "";
+
+        /// <summary>
+        /// Returns full manifest names, which have the form "AssemblyName.file". It also caches the
+        /// prefix length that FileList uses.
+        /// </summary>
+        private static string[] GetNames()
+        {
+            Assembly executingAssembly = Assembly.GetExecutingAssembly();
+            nameSp = executingAssembly.GetName().Name.ToString();
+            nameSpaceLength = checked(nameSp.Length + 1);
+            return executingAssembly.GetManifestResourceNames();
+        }
+
+        public static Stream GetImageByResourceName(string resourceName)
+        {
+            Stream result;
+            Assembly executingAssembly = Assembly.GetExecutingAssembly();
+            string str = executingAssembly.GetName().Name.ToString();
+            try
+            {
+                // The lookup key is the assembly name, a dot, and the given name. If no resource
+                // matches, the result is null rather than an exception.
+                result = executingAssembly.GetManifestResourceStream(str + "." + resourceName);
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                result = null;
+                ProjectData.ClearProjectError();
+            }
+            return result;
+        }
+
+        public static Icon GetIconByResourceName(string resourceName)
+        {
+            Icon result;
+            Assembly executingAssembly = Assembly.GetExecutingAssembly();
+            string str = executingAssembly.GetName().Name.ToString();
+            try
+            {
+                Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + resourceName);
+                // A missing resource gives a null stream, and the constructor throws. The catch
+                // then turns that into a null return.
+                result = new Icon(manifestResourceStream);
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                result = null;
+                ProjectData.ClearProjectError();
+            }
+            return result;
+        }
+
+        public static ArrayList FileList()
+        {
+            ArrayList arrayList = new ArrayList();
+            string[] array = GetNames();
+            int num = 0;
+            int num2 = array.Length - 1;
+            for (int i = num; i <= num2; i++)
+            {
+                string text = array[i];
+                // GetNames must run first, because it sets nameSpaceLength. It strips the
+                // assembly-name prefix: for assembly "App" the length is 4, so "App.logo.png"
+                // becomes "logo.png".
+                text = Strings.Trim(text.Remove(0, nameSpaceLength));
+                arrayList.Add(text);
+            }
+            return arrayList;
+        }
+
+        public static object SaveEmbeddedResourcesFile(string fileToGetFromAssembly, string LocationTosavefileTo)
+        {
+            object result = null;
+            try
+            {
+                Assembly executingAssembly = Assembly.GetExecutingAssembly();
+                string str = executingAssembly.GetName().Name.ToString();
+                Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + fileToGetFromAssembly);
+                // FileMode.Create overwrites any existing file at the target path.
+                FileStream fileStream = new FileStream(LocationTosavefileTo, FileMode.Create);
+                int num = 1;
+                // The loop copies exactly Length bytes, one byte per iteration, so an empty
+                // resource produces an empty file.
+                int num2 = checked((int)manifestResourceStream.Length);
+                for (int i = num; i <= num2; i++)
+                {
+                    fileStream.WriteByte(checked((byte)manifestResourceStream.ReadByte()));
+                }
+                fileStream.Close();
+                manifestResourceStream.Close();
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception ex2 = ex;
+                // Failures are reported to the user in a message box instead of being thrown. The
+                // method always returns null.
+                Interaction.MsgBox(ex2.Message.ToString(), MsgBoxStyle.OkOnly, null);
+                ProjectData.ClearProjectError();
+            }
+            return result;
+        }
+
+        public static string readTextFileFromEmbeddedResources(string filename)
+        {
+            Assembly executingAssembly = Assembly.GetExecutingAssembly();
+            string result = null;
+            string str = executingAssembly.GetName().Name.ToString();
+            Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + filename);
+            // A missing resource leaves the result null, so callers must check for null.
+            if (manifestResourceStream != null)
+            {
+                StreamReader streamReader = new StreamReader(manifestResourceStream);
+                string text = streamReader.ReadToEnd();
+                streamReader.Close();
+                result = text;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// loopAudio defaults to false, which means a single playback.
+        /// </summary>
+        public static void PlayWavFileFromResource(string filename, [Optional, DefaultParameterValue(false)] bool loopAudio)
+        {
+            Assembly executingAssembly = Assembly.GetExecutingAssembly();
+            string str = executingAssembly.GetName().Name.ToString();
+            Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + filename);
+            if (manifestResourceStream != null)
+            {
+                byte[] array = new byte[(checked((int)manifestResourceStream.Length) + 1)];
+                manifestResourceStream.Read(array, 0, checked((int)manifestResourceStream.Length));
+                if (loopAudio)
+                {
+                    // 1|4|8 = 13 means asynchronous, from memory, and looped. The sound repeats
+                    // until StopAudio or another PlaySound call.
+                    PlaySound(array, IntPtr.Zero, checked(1 | 4 | 8));
+                }
+                else
+                {
+                    // 1|4 = 5 plays the sound once, asynchronously, from the in-memory buffer.
+                    PlaySound(array, IntPtr.Zero, checked(1 | 4));
+                }
+            }
+        }
+
+        public static void StopAudio()
+        {
+            // Passing null data stops whatever sound is currently playing.
+            PlaySound(null, IntPtr.Zero, 1 | 4);
+        }
+    }
+}
