@@ -77,7 +77,7 @@ public class EmbeddedResourcesTests
     [Fact]
     public void ReadTextFileFromEmbeddedResources_GivesText_NullWhenMissing()
     {
-        Assert.Equal(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "note.txt")),
+        Assert.Equal(System.Text.Encoding.UTF8.GetString(Sample("note.txt")),
             EmbeddedResources.readTextFileFromEmbeddedResources("note.txt"));
         Assert.Null(EmbeddedResources.readTextFileFromEmbeddedResources("missing.txt"));
     }
