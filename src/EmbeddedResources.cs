@@ -26,6 +26,10 @@ namespace ImagesAndSounds.ImagesAndSounds
 
         private static string nameSp = "";
 
+        // The buffer of the sound that plays, pinned until the next sound or StopAudio, because
+        // asynchronous playback goes on reading it after PlaySound returns.
+        private static GCHandle soundBuffer;
+
         /// <summary>
         /// Returns full manifest names, which have the form "AssemblyName.file". It also caches the
         /// prefix length that FileList uses.
@@ -69,6 +73,7 @@ namespace ImagesAndSounds.ImagesAndSounds
                 // A missing resource gives a null stream, and the constructor throws. The catch
                 // then turns that into a null return.
                 result = new Icon(manifestResourceStream);
+                manifestResourceStream.Close();
             }
             catch (Exception ex)
             {
@@ -100,13 +105,14 @@ namespace ImagesAndSounds.ImagesAndSounds
         public static object SaveEmbeddedResourcesFile(string fileToGetFromAssembly, string LocationTosavefileTo)
         {
             object result = null;
+            FileStream fileStream = null;
             try
             {
                 Assembly executingAssembly = Assembly.GetExecutingAssembly();
                 string str = executingAssembly.GetName().Name.ToString();
                 Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + fileToGetFromAssembly);
                 // FileMode.Create overwrites any existing file at the target path.
-                FileStream fileStream = new FileStream(LocationTosavefileTo, FileMode.Create);
+                fileStream = new FileStream(LocationTosavefileTo, FileMode.Create);
                 int num = 1;
                 // The loop copies exactly Length bytes, one byte per iteration, so an empty
                 // resource produces an empty file.
@@ -122,6 +128,12 @@ namespace ImagesAndSounds.ImagesAndSounds
             {
                 ProjectData.SetProjectError(ex);
                 Exception ex2 = ex;
+                // A failed copy leaves neither an open handle nor a partial file behind.
+                if (fileStream != null)
+                {
+                    fileStream.Close();
+                    File.Delete(LocationTosavefileTo);
+                }
                 // Failures are reported to the user in a message box instead of being thrown. The
                 // method always returns null.
                 Interaction.MsgBox(ex2.Message.ToString(), MsgBoxStyle.OkOnly, null);
@@ -160,6 +172,9 @@ namespace ImagesAndSounds.ImagesAndSounds
             {
                 byte[] array = new byte[(checked((int)manifestResourceStream.Length) + 1)];
                 manifestResourceStream.Read(array, 0, checked((int)manifestResourceStream.Length));
+                manifestResourceStream.Close();
+                GCHandle previous = soundBuffer;
+                soundBuffer = GCHandle.Alloc(array, GCHandleType.Pinned);
                 if (loopAudio)
                 {
                     // 1|4|8 = 13 means asynchronous, from memory, and looped. The sound repeats
@@ -171,6 +186,11 @@ namespace ImagesAndSounds.ImagesAndSounds
                     // 1|4 = 5 plays the sound once, asynchronously, from the in-memory buffer.
                     PlaySound(array, IntPtr.Zero, checked(1 | 4));
                 }
+                // The new sound has replaced the previous one, whose buffer is no longer read.
+                if (previous.IsAllocated)
+                {
+                    previous.Free();
+                }
             }
         }
 
@@ -178,6 +198,10 @@ namespace ImagesAndSounds.ImagesAndSounds
         {
             // Passing null data stops whatever sound is currently playing.
             PlaySound(null, IntPtr.Zero, 1 | 4);
+            if (soundBuffer.IsAllocated)
+            {
+                soundBuffer.Free();
+            }
         }
     }
 }

@@ -7,6 +7,12 @@
 #include <stdlib.h>
 #include <string.h>
 
+/* Playback from memory goes on after the call and reads the caller's buffer until it stops, so
+   the stand-in keeps where the sound is and a copy of it, and at stop says if it was kept. */
+static const unsigned char *playing;
+static unsigned char played[1 << 16];
+static unsigned long played_size;
+
 static void log_line(const char *format, unsigned long bytes, int flags)
 {
     const char *path = getenv("WINMM_LOG");
@@ -25,7 +31,8 @@ int PlaySound(const void *sound, void *module, int flags)
     (void)module;
     if (!data)
     {
-        log_line("stop", 0, 0);
+        log_line(playing && memcmp(playing, played, played_size) ? "stop, sound overwritten" : "stop", 0, 0);
+        playing = NULL;
         return 1;
     }
     if (memcmp(data, "RIFF", 4) == 0 && memcmp(data + 8, "WAVE", 4) == 0)
@@ -33,6 +40,9 @@ int PlaySound(const void *sound, void *module, int flags)
         /* The RIFF chunk size is little-endian and leaves out its own 8-byte header. */
         unsigned long size = data[4] | data[5] << 8 | data[6] << 16 | (unsigned long)data[7] << 24;
         log_line("play %lu bytes, flags %d", size + 8, flags);
+        played_size = size + 8 < sizeof played ? size + 8 : sizeof played;
+        memcpy(played, data, played_size);
+        playing = data;
         return 1;
     }
     log_line("not a wave", 0, 0);

@@ -97,5 +97,20 @@ public class EmbeddedResourcesTests
     public void StopAudio_StopsTheSound()
     {
         Assert.Equal(new[] { "stop" }, SoundLog(EmbeddedResources.StopAudio));
+        // Collections while the sound plays must neither move nor free the buffer it plays from.
+        string[] log = SoundLog(() =>
+        {
+            EmbeddedResources.PlayWavFileFromResource("beep.wav", true);
+            for (int i = 0; i < 3000; i++)
+            {
+                GC.KeepAlive(new byte[4096]);
+                if (i % 1000 == 0)
+                {
+                    GC.Collect();
+                }
+            }
+            EmbeddedResources.StopAudio();
+        });
+        Assert.Equal("stop", log.Last());
     }
 }
