@@ -179,12 +179,12 @@ namespace ImagesAndSounds.ImagesAndSounds
                 {
                     // 1|4|8 = 13 means asynchronous, from memory, and looped. The sound repeats
                     // until StopAudio or another PlaySound call.
-                    PlaySound(array, IntPtr.Zero, checked(1 | 4 | 8));
+                    PlaySound(array, IntPtr.Zero, SND_ASYNC | SND_MEMORY | SND_LOOP);
                 }
                 else
                 {
                     // 1|4 = 5 plays the sound once, asynchronously, from the in-memory buffer.
-                    PlaySound(array, IntPtr.Zero, checked(1 | 4));
+                    PlaySound(array, IntPtr.Zero, SND_ASYNC | SND_MEMORY);
                 }
                 // The new sound has replaced the previous one, whose buffer is no longer read.
                 if (previous.IsAllocated)
@@ -197,7 +197,7 @@ namespace ImagesAndSounds.ImagesAndSounds
         public static void StopAudio()
         {
             // Passing null data stops whatever sound is currently playing.
-            PlaySound(null, IntPtr.Zero, 1 | 4);
+            PlaySound(null, IntPtr.Zero, SND_ASYNC | SND_MEMORY);
             if (soundBuffer.IsAllocated)
             {
                 soundBuffer.Free();
