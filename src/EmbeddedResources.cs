@@ -88,9 +88,7 @@ namespace ImagesAndSounds.ImagesAndSounds
         {
             ArrayList arrayList = new ArrayList();
             string[] array = GetNames();
-            int num = 0;
-            int num2 = array.Length - 1;
-            for (int i = num; i <= num2; i++)
+            for (int i = 0; i < array.Length; i++)
             {
                 string text = array[i];
                 // GetNames must run first, because it sets nameSpaceLength. It strips the
@@ -113,11 +111,10 @@ namespace ImagesAndSounds.ImagesAndSounds
                 Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + fileToGetFromAssembly);
                 // FileMode.Create overwrites any existing file at the target path.
                 fileStream = new FileStream(LocationTosavefileTo, FileMode.Create);
-                int num = 1;
                 // The loop copies exactly Length bytes, one byte per iteration, so an empty
                 // resource produces an empty file.
-                int num2 = checked((int)manifestResourceStream.Length);
-                for (int i = num; i <= num2; i++)
+                int length = checked((int)manifestResourceStream.Length);
+                for (int i = 1; i <= length; i++)
                 {
                     fileStream.WriteByte(checked((byte)manifestResourceStream.ReadByte()));
                 }
@@ -127,7 +124,6 @@ namespace ImagesAndSounds.ImagesAndSounds
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
                 // A failed copy leaves neither an open handle nor a partial file behind.
                 if (fileStream != null)
                 {
@@ -136,7 +132,7 @@ namespace ImagesAndSounds.ImagesAndSounds
                 }
                 // Failures are reported to the user in a message box instead of being thrown. The
                 // method always returns null.
-                Interaction.MsgBox(ex2.Message.ToString(), MsgBoxStyle.OkOnly, null);
+                Interaction.MsgBox(ex.Message.ToString(), MsgBoxStyle.OkOnly, null);
                 ProjectData.ClearProjectError();
             }
             return result;
@@ -152,9 +148,8 @@ namespace ImagesAndSounds.ImagesAndSounds
             if (manifestResourceStream != null)
             {
                 StreamReader streamReader = new StreamReader(manifestResourceStream);
-                string text = streamReader.ReadToEnd();
+                result = streamReader.ReadToEnd();
                 streamReader.Close();
-                result = text;
             }
 
             return result;
