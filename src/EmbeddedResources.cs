@@ -46,12 +46,12 @@ namespace ImagesAndSounds.ImagesAndSounds
         {
             Stream result;
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            string str = executingAssembly.GetName().Name.ToString();
+            string assemblyName = executingAssembly.GetName().Name.ToString();
             try
             {
                 // The lookup key is the assembly name, a dot, and the given name. If no resource
                 // matches, the result is null rather than an exception.
-                result = executingAssembly.GetManifestResourceStream(str + "." + resourceName);
+                result = executingAssembly.GetManifestResourceStream(assemblyName + "." + resourceName);
             }
             catch (Exception ex)
             {
@@ -66,10 +66,10 @@ namespace ImagesAndSounds.ImagesAndSounds
         {
             Icon result;
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            string str = executingAssembly.GetName().Name.ToString();
+            string assemblyName = executingAssembly.GetName().Name.ToString();
             try
             {
-                Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + resourceName);
+                Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(assemblyName + "." + resourceName);
                 // A missing resource gives a null stream, and the constructor throws. The catch
                 // then turns that into a null return.
                 result = new Icon(manifestResourceStream);
@@ -87,15 +87,15 @@ namespace ImagesAndSounds.ImagesAndSounds
         public static ArrayList FileList()
         {
             ArrayList arrayList = new ArrayList();
-            string[] array = GetNames();
-            for (int i = 0; i < array.Length; i++)
+            string[] names = GetNames();
+            for (int i = 0; i < names.Length; i++)
             {
-                string text = array[i];
+                string name = names[i];
                 // GetNames must run first, because it sets nameSpaceLength. It strips the
                 // assembly-name prefix: for assembly "App" the length is 4, so "App.logo.png"
                 // becomes "logo.png".
-                text = Strings.Trim(text.Remove(0, nameSpaceLength));
-                arrayList.Add(text);
+                name = Strings.Trim(name.Remove(0, nameSpaceLength));
+                arrayList.Add(name);
             }
             return arrayList;
         }
@@ -107,8 +107,8 @@ namespace ImagesAndSounds.ImagesAndSounds
             try
             {
                 Assembly executingAssembly = Assembly.GetExecutingAssembly();
-                string str = executingAssembly.GetName().Name.ToString();
-                Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + fileToGetFromAssembly);
+                string assemblyName = executingAssembly.GetName().Name.ToString();
+                Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(assemblyName + "." + fileToGetFromAssembly);
                 // FileMode.Create overwrites any existing file at the target path.
                 fileStream = new FileStream(LocationTosavefileTo, FileMode.Create);
                 // The loop copies exactly Length bytes, one byte per iteration, so an empty
@@ -142,8 +142,8 @@ namespace ImagesAndSounds.ImagesAndSounds
         {
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
             string result = null;
-            string str = executingAssembly.GetName().Name.ToString();
-            Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + filename);
+            string assemblyName = executingAssembly.GetName().Name.ToString();
+            Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(assemblyName + "." + filename);
             // A missing resource leaves the result null, so callers must check for null.
             if (manifestResourceStream != null)
             {
@@ -161,25 +161,25 @@ namespace ImagesAndSounds.ImagesAndSounds
         public static void PlayWavFileFromResource(string filename, [Optional, DefaultParameterValue(false)] bool loopAudio)
         {
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            string str = executingAssembly.GetName().Name.ToString();
-            Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str + "." + filename);
+            string assemblyName = executingAssembly.GetName().Name.ToString();
+            Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(assemblyName + "." + filename);
             if (manifestResourceStream != null)
             {
-                byte[] array = new byte[(checked((int)manifestResourceStream.Length) + 1)];
-                manifestResourceStream.Read(array, 0, checked((int)manifestResourceStream.Length));
+                byte[] sound = new byte[(checked((int)manifestResourceStream.Length) + 1)];
+                manifestResourceStream.Read(sound, 0, checked((int)manifestResourceStream.Length));
                 manifestResourceStream.Close();
                 GCHandle previous = soundBuffer;
-                soundBuffer = GCHandle.Alloc(array, GCHandleType.Pinned);
+                soundBuffer = GCHandle.Alloc(sound, GCHandleType.Pinned);
                 if (loopAudio)
                 {
                     // 1|4|8 = 13 means asynchronous, from memory, and looped. The sound repeats
                     // until StopAudio or another PlaySound call.
-                    PlaySound(array, IntPtr.Zero, SND_ASYNC | SND_MEMORY | SND_LOOP);
+                    PlaySound(sound, IntPtr.Zero, SND_ASYNC | SND_MEMORY | SND_LOOP);
                 }
                 else
                 {
                     // 1|4 = 5 plays the sound once, asynchronously, from the in-memory buffer.
-                    PlaySound(array, IntPtr.Zero, SND_ASYNC | SND_MEMORY);
+                    PlaySound(sound, IntPtr.Zero, SND_ASYNC | SND_MEMORY);
                 }
                 // The new sound has replaced the previous one, whose buffer is no longer read.
                 if (previous.IsAllocated)
