@@ -158,7 +158,7 @@ namespace ImagesAndSounds.ImagesAndSounds
         /// <summary>
         /// loopAudio defaults to false, which means a single playback.
         /// </summary>
-        public static void PlayWavFileFromResource(string filename, [Optional, DefaultParameterValue(false)] bool loopAudio)
+        public static void PlayWavFileFromResource(string filename, bool loopAudio = false)
         {
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
             string assemblyName = executingAssembly.GetName().Name.ToString();
